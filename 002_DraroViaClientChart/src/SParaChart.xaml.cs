@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
+using System.Threading;
 using System.Threading.Tasks;
 
 using System.Windows;
@@ -80,8 +81,7 @@ namespace DraroVia.Client.Chart
             // Named elements must exist before the first trace is added, because AddTrace touches
             // ThisChart and FloatingMakersCanvas.
             InitializeComponent();
-            // The background dispatcher is started before AddTrace, but it may not be running yet,
-            // so the first trace can receive a null BackgroundDispatcher.
+            // The background dispatcher is started before AddTrace, so the first trace receives it.
             _StartBackgroundTask();
             // Bracketing the default trace in Begin/EndUpdate makes the chart redraw once instead
             // of once per change.
@@ -361,11 +361,10 @@ namespace DraroVia.Client.Chart
                 BeginUpdate();
 
                 // Every trace is rebuilt from the configs, so existing markers and limit lines are
-                // dropped. Unlike AddTraces, IsStand is not passed on, so every trace is created
-                // as non-standard.
+                // dropped.
                 DeleteAllTraces();
                 foreach (var conf in configs) {
-                    var trace = AddTrace(conf.MeasID, conf.Param, conf.Format);
+                    var trace = AddTrace(conf.MeasID, conf.Param, conf.Format, conf.IsStand);
 
                     trace.Scale.PDIV = conf.PDIV;
                     trace.Scale.RPOS = conf.RPOS;
@@ -573,12 +572,12 @@ namespace DraroVia.Client.Chart
         private void _StartBackgroundTask() {
             // Starts a long-running task whose thread owns its own Dispatcher; Dispatcher.Run
             // blocks until InvokeShutdown is called, so this task never completes on its own.
-            // BackgroundDispatcher is set from inside the task, so it can still be null right
-            // after this method returns.
+            // BackgroundDispatcher is set from inside the task, so this method waits for it.
             _BackgroundTask = Task.Factory.StartNew(() => {
                 BackgroundDispatcher = Dispatcher.CurrentDispatcher;
                 Dispatcher.Run();
             });
+            SpinWait.SpinUntil(() => BackgroundDispatcher != null);
         }
 
         private void _TermBackgroundTask() {
@@ -596,7 +595,7 @@ namespace DraroVia.Client.Chart
 
         /// <summary>
         /// Owned by the task started in _StartBackgroundTask and handed to each new trace; it is
-        /// null before that task runs and after termination.
+        /// null after termination.
         /// </summary>
         public Dispatcher BackgroundDispatcher { get; private set; } = null;
 

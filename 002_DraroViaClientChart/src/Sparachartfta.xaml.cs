@@ -66,8 +66,7 @@ namespace DraroVia.Client.Chart
             InitializeComponent();
 
             // The background dispatcher must exist before any trace is created, because AddTrace
-            // hands BackgroundDispatcher to each new trace. It is set from the worker thread, so
-            // the first trace can still receive null if that thread has not started yet.
+            // hands BackgroundDispatcher to each new trace.
             _StartBackgroundTask();
 
             // The default trace (measurement 1, S11, LogMag) is added inside one
@@ -757,7 +756,8 @@ namespace DraroVia.Client.Chart
         Task _BackgroundTask = null;
         /// <summary>
         /// A dedicated thread pumps its own Dispatcher. Dispatcher.Run blocks until InvokeShutdown
-        /// is called, which ties up that worker thread for the control's lifetime.
+        /// is called, which ties up that worker thread for the control's lifetime. Returns once
+        /// that thread has set BackgroundDispatcher.
         /// </summary>
         void _StartBackgroundTask()
         {
@@ -766,6 +766,7 @@ namespace DraroVia.Client.Chart
                 BackgroundDispatcher = Dispatcher.CurrentDispatcher;
                 Dispatcher.Run();
             });
+            SpinWait.SpinUntil(() => BackgroundDispatcher != null);
         }
         /// <summary>
         /// Wait() blocks until the dispatcher loop exits after InvokeShutdown.
