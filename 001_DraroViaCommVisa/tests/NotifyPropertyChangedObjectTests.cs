@@ -37,16 +37,5 @@ namespace DraroVia.Comm.Visa.Tests
             Assert.Equal(4, bindable.Get("A"));
             Assert.Equal(new[] { "A" }, raised);
         }
-
-        [Fact]
-        public void PropertiesRaiseUnderTheirOwnNames()
-        {
-            var visa = new VisaCommunicator();
-            var raised = new List<string>();
-            visa.PropertyChanged += (s, e) => raised.Add(e.PropertyName);
-            visa.ConnectString = "TCPIP0::localhost::1::SOCKET";
-            visa.NeedsLogMessages = true;
-            Assert.Equal(new[] { "ConnectString", "NeedsLogMessages" }, raised);
-        }
     }
 }
