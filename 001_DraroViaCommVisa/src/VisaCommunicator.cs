@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Threading.Tasks;
 using DraroVia.Comm;
@@ -281,7 +282,7 @@ namespace DraroVia.Comm.Visa
 
         public double QueryDouble(string command)
         {
-            return double.Parse(QueryString(command));
+            return double.Parse(QueryString(command), CultureInfo.InvariantCulture);
         }
         public double QueryDouble(IEnumerable<string> commands)
         {

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Threading;
@@ -89,6 +90,25 @@ namespace DraroVia.Comm.Visa.Tests
             Assert.Equal(DIO.OFF, _Visa.QueryDIO("OFF?"));
             Assert.Throws<FormatException>(() => _Visa.QueryInt("BAD?"));
             Assert.Throws<FormatException>(() => _Visa.QueryDIO("BAD?"));
+        }
+
+        [Fact]
+        public void QueryDoubleReadsTheDotUnderACommaCulture()
+        {
+            var comma = (CultureInfo)CultureInfo.InvariantCulture.Clone();
+            comma.NumberFormat.NumberDecimalSeparator = ",";
+            comma.NumberFormat.NumberGroupSeparator = ".";
+            var before = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = comma;
+            try
+            {
+                _Visa.SendCommand("D 1.5E6");
+                Assert.Equal(1.5e6, _Visa.QueryDouble("D?"));
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = before;
+            }
         }
 
         [Fact]
