@@ -12,12 +12,15 @@ namespace DraroVia.Client.Chart
             ChartLine = new Arction.Wpf.SemibindableCharting.SegmentLine(0, 0, 0, 0);
         }
         /// <summary>
-        /// The args values go only into ChartLine. XStart, XStop, YStart and YStop keep their
-        /// defaults until they are set.
+        /// The args values go into ChartLine and into XStart, XStop, YStart and YStop.
         /// </summary>
         internal LimitLine(LimitLineArgs args)
         {
             ChartLine = new Arction.Wpf.SemibindableCharting.SegmentLine(args.StartX, args.StartY, args.StopX, args.StopY);
+            SetPropertyValue(args.StartX, "XStart");
+            SetPropertyValue(args.StopX, "XStop");
+            SetPropertyValue(args.StartY, "YStart");
+            SetPropertyValue(args.StopY, "YStop");
         }
         [BralarexProperty()]
         public double XStart

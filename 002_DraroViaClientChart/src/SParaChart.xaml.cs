@@ -572,12 +572,15 @@ namespace DraroVia.Client.Chart
         private void _StartBackgroundTask() {
             // Starts a long-running task whose thread owns its own Dispatcher; Dispatcher.Run
             // blocks until InvokeShutdown is called, so this task never completes on its own.
-            // BackgroundDispatcher is set from inside the task, so this method waits for it.
+            // The dispatcher is taken from inside the task, so this method waits for it. The task
+            // does not capture this chart, so the finalizer can still shut it down.
+            Dispatcher dispatcher = null;
             _BackgroundTask = Task.Factory.StartNew(() => {
-                BackgroundDispatcher = Dispatcher.CurrentDispatcher;
+                dispatcher = Dispatcher.CurrentDispatcher;
                 Dispatcher.Run();
             });
-            SpinWait.SpinUntil(() => BackgroundDispatcher != null);
+            SpinWait.SpinUntil(() => dispatcher != null);
+            BackgroundDispatcher = dispatcher;
         }
 
         private void _TermBackgroundTask() {

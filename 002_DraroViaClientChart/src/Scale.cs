@@ -92,6 +92,12 @@ namespace DraroVia.Client.Chart
 
         private void OnScaleChanged()
         {
+            // A stored PDIV or RPOS outside its valid range keeps the last valid range.
+            if (this.PDIV <= 0 || this.RPOS < 1 || this.RPOS > Divisions)
+            {
+                return;
+            }
+
             // With the defaults RLEV 0, PDIV 5, RPOS 10: Max = 0 + 5·0 = 0 and Min = 0 − 5·10 =
             // -50, so the reference sits on the top line.
             this.Max = this.RLEV + this.PDIV * (Divisions - this.RPOS);

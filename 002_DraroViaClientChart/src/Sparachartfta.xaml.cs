@@ -757,16 +757,19 @@ namespace DraroVia.Client.Chart
         /// <summary>
         /// A dedicated thread pumps its own Dispatcher. Dispatcher.Run blocks until InvokeShutdown
         /// is called, which ties up that worker thread for the control's lifetime. Returns once
-        /// that thread has set BackgroundDispatcher.
+        /// that thread has handed over its dispatcher. The task does not capture this control, so
+        /// the finalizer can still shut it down.
         /// </summary>
         void _StartBackgroundTask()
         {
+            Dispatcher dispatcher = null;
             _BackgroundTask = Task.Factory.StartNew(() =>
             {
-                BackgroundDispatcher = Dispatcher.CurrentDispatcher;
+                dispatcher = Dispatcher.CurrentDispatcher;
                 Dispatcher.Run();
             });
-            SpinWait.SpinUntil(() => BackgroundDispatcher != null);
+            SpinWait.SpinUntil(() => dispatcher != null);
+            BackgroundDispatcher = dispatcher;
         }
         /// <summary>
         /// Wait() blocks until the dispatcher loop exits after InvokeShutdown.

@@ -452,7 +452,8 @@ namespace DraroVia.Client.Chart
         {
             // The series redraw on the UI thread and the marker value update on
             // BackgroundDispatcher run in parallel; both are awaited before this returns. Marker
-            // updates therefore read MarkerCollection off the UI thread.
+            // updates read a copy of MarkerCollection taken on the UI thread, where it changes.
+            var markers = this.ChartView.Dispatcher.Invoke(() => this.MarkerCollection.ToArray());
             var task1 = this.ChartView.Dispatcher.InvokeAsync(() =>
             {
                 this.ChartSeries.Clear();
@@ -463,7 +464,7 @@ namespace DraroVia.Client.Chart
 
             var task2 = this.BackgroundDispatcher.InvokeAsync(() =>
             {
-                foreach (var item in this.MarkerCollection)
+                foreach (var item in markers)
                 {
                     item.UpdateValue(x, y);
                 }
