@@ -16,7 +16,7 @@ namespace DraroVia.Client.Chart
         /// </summary>
         public static string GetPrettyFrequency(double value, int length = 4)
         {
-            var templ = string.Format("0.0000");
+            var templ = "0.0000";
             if (length > 4 && length <= 8)
             {
                 for (int i = length - 4; i != 0; i--)
@@ -41,7 +41,7 @@ namespace DraroVia.Client.Chart
             }
             else
             {
-                return (value).ToString(templ) + "  Hz";
+                return value.ToString(templ) + "  Hz";
             }
         }
 

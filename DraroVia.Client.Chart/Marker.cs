@@ -233,8 +233,7 @@ namespace DraroVia.Client.Chart
                             // Linear interpolation between neighbouring points. With x 100 and
                             // 200, y 1 and 3, and X = 150, the result is 2. The denominator cannot
                             // be zero because xAxis[i] < X <= xAxis[i + 1].
-                            var y = ((yValue[i + 1] - yValue[i]) * (X - xAxis[i]) / (xAxis[i + 1] - xAxis[i]) + yValue[i]);
-                            Y = y;
+                            Y = (yValue[i + 1] - yValue[i]) * (X - xAxis[i]) / (xAxis[i + 1] - xAxis[i]) + yValue[i];
                             break;
                         }
                     }

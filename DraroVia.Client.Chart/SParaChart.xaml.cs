@@ -212,7 +212,7 @@ namespace DraroVia.Client.Chart
 
             ChartAxisY.MinorGrid.Visible = false;
             ChartAxisY.MajorGrid.Visible = true;
-            ChartAxisY.MajorGrid.Pattern = (LinePattern)(0xFFFFFFFF);
+            ChartAxisY.MajorGrid.Pattern = LinePattern.Solid;
             ChartAxisY.MajorGrid.Color = Color.FromRgb(51, 51, 51);
         }
 
@@ -223,7 +223,7 @@ namespace DraroVia.Client.Chart
                 default(GradientFillPoint), default(Direction), null);
 
             EventMarkerTitle title = new EventMarkerTitle(null, id.ToString(), AlignmentHorizontal.Right, AlignmentVertical.Middle, 
-                new Arction.Wpf.SemibindableCharting.WpfFont(30), color, 0, 0, null) {
+                new WpfFont(30), color, 0, 0, null) {
                 Visible = true
             };
 

@@ -269,7 +269,7 @@ namespace DraroVia.Client.Chart
 
         public Trace GetTrace(int id)
         {
-            return TraceCollection.FirstOrDefault(x => x.MeasID == id) as Trace;
+            return TraceCollection.FirstOrDefault(x => x.MeasID == id);
         }
 
         /// <summary>
@@ -279,7 +279,7 @@ namespace DraroVia.Client.Chart
         /// </summary>
         public Trace GetTrace(SParameterEnum param, SParameterFormatEnum format)
         {
-            return TraceCollection.FirstOrDefault(x => x.Param == param && x.Format == format) as Trace;
+            return TraceCollection.FirstOrDefault(x => x.Param == param && x.Format == format);
         }
 
         public void DeleteTrace(int id)

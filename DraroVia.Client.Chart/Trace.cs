@@ -597,15 +597,13 @@ namespace DraroVia.Client.Chart
                 // x with Y following the series, drawn 4 px above the point and not draggable.
                 var markpointshape = new SeriesMarkerPointShapeStyle(null, SeriesMarkerPointShape.InvertedTriangle, color, color, Colors.Transparent, color, 8.0f, 8.0f, 0, 180, 0, GradientFillPoint.Center, Direction.LeftToRight, null);
                 var titleSymbol = new EventMarkerTitle(null, id.ToString(), AlignmentHorizontal.Center, AlignmentVertical.Top, new WpfFont(25), color, 0, 0, null) { Visible = true };
-                var mkr = new SeriesEventMarker(null, markpointshape, SeriesEventMarkerVerticalPosition.AxisY, x, 0, titleSymbol)
+                result = new SeriesEventMarker(null, markpointshape, SeriesEventMarkerVerticalPosition.AxisY, x, 0, titleSymbol)
                 {
                     HorizontalPosition = SeriesEventMarkerHorizontalPosition.AxisX,
                     Offset = new PointIntXY(0, -4),
                     MoveByMouse = false,
                     MouseHighlight = MouseOverHighlight.Off,
                 };
-
-                result = mkr;
             }
 
             return result;
