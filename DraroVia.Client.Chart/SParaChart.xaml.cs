@@ -146,18 +146,18 @@ namespace DraroVia.Client.Chart
         /// <returns>Added Trace Object, or the existing one with the same ID updated.</returns>
         public Trace AddTrace(int id, SParameterEnum param, SParameterFormatEnum format, bool isstand = false) {
             // Measurement IDs are unique in the collection: an existing ID only has its parameter
-            // and format replaced, and its color, dash scale and standard flag stay as first
+            // and format replaced, and its color, line width and standard flag stay as first
             // created.
             Trace trace = TraceCollection.FirstOrDefault(x => x.MeasID == id);
             if (trace == null) {
-                double dashScale = 1;
+                double lineWidth = 1;
                 // Color index starts from the measurement ID, so ID 1 takes pool color 0. For a
                 // standard trace the count of non-standard traces is subtracted, e.g. ID 5 with 3
                 // non-standard traces uses index 1, so standard colors restart near zero.
                 int count = id - 1;
 
                 if (isstand) {
-                    dashScale = 0.5;
+                    lineWidth = 0.5;
 
                     // Count() never returns null, so this nullable check always passes; the
                     // subtraction always runs for standard traces.
@@ -168,8 +168,8 @@ namespace DraroVia.Client.Chart
                 }
 
                 // Every new trace shares the chart's single X axis and this chart's ViewXY; the
-                // dash scale is 1 for normal traces and 0.5 for standard traces.
-                trace = new Trace(id, param, format, ThisChart.ViewXY, ThisChart.ViewXY.XAxes.First(), this, dashScale, isstand);
+                // line width is 1 for normal traces and 0.5 for standard traces.
+                trace = new Trace(id, param, format, ThisChart.ViewXY, ThisChart.ViewXY.XAxes.First(), this, lineWidth, isstand);
 
                 trace.BackgroundDispatcher = BackgroundDispatcher;
 

@@ -170,59 +170,59 @@ namespace DraroVia.Client.Chart
             return AddTrace(id, SParameterEnum.S11, SParameterFormatEnum.LogMag);
         }
         /// <summary>
-        /// If the measID already exists, only Param and Format are replaced. The div value, the
+        /// If the measID already exists, only Param and Format are replaced. The line width, the
         /// colour and the isstand flag keep their first values, because no new Trace is built.
         /// </summary>
         public Trace AddTrace(int id, SParameterEnum param, SParameterFormatEnum format, bool isstand = false)
         {
-            var exist = TraceCollection.FirstOrDefault(x => x.MeasID == id);
+            var trace = TraceCollection.FirstOrDefault(x => x.MeasID == id);
 
-            if (exist == null)
+            if (trace == null)
             {
                 // Colour index rule: a normal trace uses id - 1. A standard trace subtracts the
                 // number of non-standard traces already present. Example: with three normal
                 // traces, standard id 5 gets colour index 5 - 1 - 3 = 1 from the standard palette.
-                double div = 1.4;
+                double lineWidth = 1.4;
                 int index = id - 1;
 
                 // if is standard, add index uptil now
                 if (isstand)
                 {
-                    div = 0.5;  // Stand is 0.5
+                    lineWidth = 0.5;  // Stand is 0.5
                     // Count() on a non-null sequence never returns null, so the subtraction always
                     // runs.
-                    var a = TraceCollection.Where(x => !x.IsStand)?.Count();
-                    if (a != null) index -= a.Value;
+                    var nonStands = TraceCollection.Where(x => !x.IsStand)?.Count();
+                    if (nonStands != null) index -= nonStands.Value;
                 }
 
-                exist = new Trace(id, param, format, ThisChart.ViewXY, ThisChart.ViewXY.XAxes.First(), this, div, isstand);
-                exist.BackgroundDispatcher = BackgroundDispatcher;
-                exist.Foreground = new SolidColorBrush(ColorPool.GetColorAtIndex(index, true, isstand));
-                TraceCollection.Add(exist);
+                trace = new Trace(id, param, format, ThisChart.ViewXY, ThisChart.ViewXY.XAxes.First(), this, lineWidth, isstand);
+                trace.BackgroundDispatcher = BackgroundDispatcher;
+                trace.Foreground = new SolidColorBrush(ColorPool.GetColorAtIndex(index, true, isstand));
+                TraceCollection.Add(trace);
                 // Each trace's marker view is placed on the shared overlay canvas above the chart.
                 // DeleteTrace and DeleteAllTraces must remove it again.
-                FloatingMakersCanvas.Children.Add(exist.MarkersView);
+                FloatingMakersCanvas.Children.Add(trace.MarkersView);
 
                 // The first trace added becomes the selection, so SelectedTrace is never null
                 // while traces exist, unless a caller clears it.
                 if (SelectedTrace == null)
                 {
-                    SelectedTrace = exist;
+                    SelectedTrace = trace;
                 }
 
             }
             else
             {
-                exist.Param = param;
-                exist.Format = format;
+                trace.Param = param;
+                trace.Format = format;
             }
 
             // This runs for both new and existing traces, so marker highlight changes always route
             // back through OnSelectedMarkerChanged.
-            if (exist != null)
-                exist.HighlightedMarkerChangedAction = OnSelectedMarkerChanged;
+            if (trace != null)
+                trace.HighlightedMarkerChangedAction = OnSelectedMarkerChanged;
 
-            return exist;
+            return trace;
         }
 
         public void InitAxisY(AxisY ChartAxisY)
@@ -251,12 +251,12 @@ namespace DraroVia.Client.Chart
         /// </summary>
         public SeriesEventMarker GetMarker(int id, Color color, double x)
         {
-            var st = new SeriesMarkerPointShapeStyle(null, SeriesMarkerPointShape.DownArrow, color, color, Colors.Transparent, color, 10.0f, 14.0f, 0f, 180f);
+            var markerPoint = new SeriesMarkerPointShapeStyle(null, SeriesMarkerPointShape.DownArrow, color, color, Colors.Transparent, color, 10.0f, 14.0f, 0f, 180f);
 
-            EventMarkerTitle em = new EventMarkerTitle(null, id.ToString(), AlignmentHorizontal.Center, AlignmentVertical.Center, new WpfFont(25), color);
-            em.Visible = true;
+            EventMarkerTitle title = new EventMarkerTitle(null, id.ToString(), AlignmentHorizontal.Center, AlignmentVertical.Center, new WpfFont(25), color);
+            title.Visible = true;
 
-            SeriesEventMarker marker = new SeriesEventMarker((SeriesBaseXY)null, st, SeriesEventMarkerVerticalPosition.LevelBeforeSeries, x, 0, em);
+            SeriesEventMarker marker = new SeriesEventMarker((SeriesBaseXY)null, markerPoint, SeriesEventMarkerVerticalPosition.LevelBeforeSeries, x, 0, title);
 
             marker.HorizontalPosition = SeriesEventMarkerHorizontalPosition.LevelAtCursor;
             marker.Offset = new PointIntXY(0, -7);
